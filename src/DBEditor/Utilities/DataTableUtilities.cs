@@ -60,12 +60,12 @@ namespace System.Data
             List<DataColumn> PrimaryKeys = new List<DataColumn>(row.Table.PrimaryKey);
             Object[] Values = new Object[row.ItemArray.Length - PrimaryKeys.Count];
             int valueIndex = 0;
-            int valuesIndex = 0;
+            int columnIndex = 0;
             while (valueIndex < Values.Length) // Number of Keys can be different to Number of elements in Primary Key array
             {
-                if (!PrimaryKeys.Contains(row.Table.Columns[valuesIndex]))
-                    Values[valueIndex++] = row.ItemArray[valuesIndex];
-                valuesIndex++; // Increment regardless
+                if (!PrimaryKeys.Contains(row.Table.Columns[columnIndex]))
+                    Values[valueIndex++] = row.ItemArray[columnIndex];
+                columnIndex++; // Increment regardless
             }
             return Values;
         }
